@@ -256,3 +256,35 @@ public class MigrationAppProfileTransRule {
         }
     }
 }
+
+/// <remarks/>
+[System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.42")]
+[System.SerializableAttribute()]
+[System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true)]
+public enum MigrationAppProfileRegNodeRegTree {
+    
+    /// <remarks/>
+    HKEY_CURRENT_USER,
+    
+    /// <remarks/>
+    HKEY_LOCAL_MACHINE,
+}
+
+/// <remarks/>
+[System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.42")]
+[System.SerializableAttribute()]
+[System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true)]
+public enum MigrationAppProfileTransRuleAction {
+    
+    /// <remarks/>
+    Migrate,
+    
+    /// <remarks/>
+    Copy,
+    
+    /// <remarks/>
+    Ignore,
+    
+    /// <remarks/>
+    ZipMigrate,
+}
