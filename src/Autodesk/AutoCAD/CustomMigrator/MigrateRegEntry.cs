@@ -690,8 +690,9 @@ namespace Autodesk.AutoCAD.CustomMigrator
             }
             else if (RegKeyMatch("General\\PrinterConfigDir"))
             {
-                // We need to get the roamable root for the machine
-                String strDefaultPlotters = Migrator.GetRoamableRootFolder(profileMigrator.SrcProdInfo.m_regRootKey)
+                // The source's roamable root comes from its variables, which a data file source
+                // carries too; its registry key may not exist for this user.
+                String strDefaultPlotters = profileMigrator.SrcProdInfo.EnvVars.GetValue("RoamableRootFolder")
                                             + "plotters";
                 try
                 {
