@@ -642,11 +642,9 @@ namespace Autodesk.AutoCAD.CustomMigrator {
                     else {
                         if ((paramsRead[1] == false) 
                                     && ((object)(this.Reader.LocalName) == (object)(this.id25_Value))) {
-							// rvp.Value is always this whole 4096-byte array. The decoded bytes
-							// fill it from index 0, and any slots after them stay zero.
-							byte[] binVal = new byte[4096];
-                            this.Reader.ReadElementContentAsBase64(binVal, 0, 4096);
-							rvp.Value = binVal;
+                            // The whole element is read, so the reader moves past its end tag and
+                            // the value holds exactly the decoded bytes.
+                            rvp.Value = System.Convert.FromBase64String(this.Reader.ReadElementString());
                             paramsRead[1] = true;
                         }
                         else {
