@@ -14,7 +14,7 @@ namespace Autodesk.AutoCAD.Custom
     /// </summary>
     public class Program : ILogXML
     {
-        public const string LogFileName = "MigrationLog.xml";
+        private const string LogFileName = "MigrationLog.xml";
         private XmlWriter m_logWriter;
 
         public void LogXMLElement(LogOperation operation, LogCategory category, string sMessage)
