@@ -131,12 +131,18 @@ namespace SettingsMigrator.Tests
         [Fact]
         public void DataFileReadsABinaryValueAndWhatFollowsIt()
         {
-            string path = Write("data.xml", "<DataFileRoot><RegistryNode><NodeName>R\\Profiles</NodeName><Values>" +
+            string path = Write("data.xml", "<DataFileRoot><Comment>by hand</Comment><RegistryNode><NodeName>R\\Profiles</NodeName><Values>" +
                 "<ByteValue><Name>Bin</Name><Value>AQID</Value><Files><FileName>f.pc3</FileName></Files></ByteValue>" +
                 "<StringValue><Name>After</Name><Value>text</Value></StringValue>" +
                 "</Values></RegistryNode></DataFileRoot>");
+            File.SetAttributes(path, FileAttributes.ReadOnly);
 
-            DataFile data = new DataFile(path);
+            DataFile data;
+            // Another reader that lets others only read the file, as a read-only file does.
+            using (new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read))
+            {
+                data = new DataFile(path);
+            }
 
             MachineRegEntry node = (MachineRegEntry)data.RegNodes[0];
             Assert.Equal(new byte[] { 1, 2, 3 }, (byte[])node.Values.FindWithName("Bin").Value);

@@ -177,6 +177,9 @@ namespace Autodesk.AutoCAD.CustomMigrator {
                         if (((object)(this.Reader.LocalName) == (object)(this.id2_RegistryNode))) {
                             this.Read3_RegistryNode(o, false, true);
                         }
+                        else {
+                            this.UnknownNode((object)o);
+                        }
                     }
                 }
                 else {
@@ -294,7 +297,7 @@ namespace Autodesk.AutoCAD.CustomMigrator {
             if (checkType) {
                 System.Xml.XmlQualifiedName t = this.GetXsiType();
                 if (((t != null) 
-                            && ((object)(t.Name) != (object)(this.id8_ProductInfo)))) {
+                            && ((object)(t.Name) != (object)(this.id2_RegistryNode)))) {
                     throw this.CreateUnknownTypeException(t);
                 }
                 else {
@@ -617,7 +620,7 @@ namespace Autodesk.AutoCAD.CustomMigrator {
             if (checkType) {
                 System.Xml.XmlQualifiedName t = this.GetXsiType();
                 if (((t != null) 
-                            && ((object)(t.Name) != (object)(this.id22_StringValue)))) {
+                            && ((object)(t.Name) != (object)(this.id23_ByteValue)))) {
                     throw this.CreateUnknownTypeException(t);
                 }
                 else {

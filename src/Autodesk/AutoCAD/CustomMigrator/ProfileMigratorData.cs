@@ -123,13 +123,9 @@ namespace Autodesk.AutoCAD.CustomMigrator
 			FileStream fs = null;
 			try
 			{
-				// ReadWrite access is requested even though the file is only read here, so a
-				// read-only file raises UnauthorizedAccessException.
-				fs = new FileStream(filename, FileMode.Open, FileAccess.ReadWrite, FileShare.Read);
+				fs = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.Read);
 				DataFileParser dfp = new DataFileParser(this);
 				dfp.Deserialize(fs);
-				// The stream is closed only on success; if parsing throws, it stays open.
-				fs.Close();
 			}
 			catch (IOException ioe)
 			{
@@ -145,18 +141,23 @@ namespace Autodesk.AutoCAD.CustomMigrator
 				ErrorMsg = String.Format(ErrorMsg, System.IO.Path.GetFileName(this.FileName));
 				throw uae;
 			}
+			finally
+			{
+				if (fs != null)
+					fs.Close();
+			}
 			return true;
 		}
 
 		public bool Save()
 		{
+			FileStream fs = null;
 			try
 			{
 				// FileMode.Create truncates any existing file before writing.
-				FileStream fs = new FileStream(FileName, FileMode.Create, FileAccess.Write, FileShare.Read);
+				fs = new FileStream(FileName, FileMode.Create, FileAccess.Write, FileShare.Read);
 				DataFileParser dfp = new DataFileParser(this);
 					dfp.Serialize(fs, this);
-				fs.Close();
 				return true;
 			}
 			catch (IOException ioe)
@@ -182,6 +183,11 @@ namespace Autodesk.AutoCAD.CustomMigrator
 					ErrorMsg = String.Format(ErrorMsg, FileName);
 				}
 				throw uae;
+			}
+			finally
+			{
+				if (fs != null)
+					fs.Close();
 			}
 		}
 
