@@ -43,6 +43,26 @@ namespace SettingsMigrator.Tests
         }
 
         [Fact]
+        public void ListsAndMigratesAReleaseRegisteredUnderWow6432Node()
+        {
+            box.Register("user", "16.2", "4001", true);
+            box.Register("user", "17.2", "7001", false);
+            // A 32-bit install on a 64-bit system keeps its machine keys under Wow6432Node.
+            Directory.CreateDirectory(box.Root + "/machine/LocalMachine/software/wow6432node");
+            Directory.Move(box.Root + "/machine/LocalMachine/software/samplevendor",
+                box.Root + "/machine/LocalMachine/software/wow6432node/samplevendor");
+            string key = Sandbox.NewKey.Replace(@"SOFTWARE\", @"SOFTWARE\Wow6432Node\");
+
+            int code;
+            Assert.Equal("1. SampleCAD R16.2 - English", box.Migrate("user", out code, key).Trim());
+            box.Migrate("user", out code, key, "1");
+
+            Assert.Equal(0, code);
+            Assert.Equal(12, box.Value("user", Profiles + @"Drafting\General", "DefaultFormatForSave"));
+            Assert.Equal(50000, box.Value("user", Sandbox.NewKey + @"\FixedProfile\General", "MaxHatch"));
+        }
+
+        [Fact]
         public void RejectsAnUnknownKeyNumberOrDataFile()
         {
             box.Register("user", "16.2", "4001", true);
@@ -111,6 +131,21 @@ namespace SettingsMigrator.Tests
         }
 
         [Fact]
+        public void KeepsTheCurrentReleasesOwnSearchFolders()
+        {
+            box.Register("user", "16.2", "4001", true);
+            box.Register("user", "17.2", "7001", true);
+
+            int code;
+            box.Migrate("user", out code, Sandbox.NewKey, "1");
+
+            // The search path starts from the current release's own one, read from its backup.
+            Assert.Equal(0, code);
+            Assert.Equal(box.Folder + @"/R17.2\Custom Support;" + NewDefaultSupportPath() + ";" + box.Folder + @"/R16.2\Custom Support",
+                box.Value("user", Profiles + @"<<Unnamed Profile>>\General", "ACAD"));
+        }
+
+        [Fact]
         public void ARulesFileThatIsNotXmlPrintsTheSyntaxError()
         {
             box.Register("user", "16.2", "4001", true);
@@ -152,6 +187,10 @@ namespace SettingsMigrator.Tests
             int code;
             box.Migrate("old user", out code, Sandbox.OldKey, "-export", box.Root + "/settings.xml");
             box.Register("new user", "17.2", "7001", false);
+            // A node missing from the data file is skipped, and the current one kept.
+            XDocument data = XDocument.Load(box.Root + "/settings.xml");
+            data.Root.Elements("RegistryNode").Single(n => ((string)n.Element("NodeName")).EndsWith(@"\Editor Configuration")).Remove();
+            data.Save(box.Root + "/settings.xml");
 
             box.Migrate("new user", out code, Sandbox.NewKey, "-import", box.Root + "/settings.xml");
 
@@ -163,6 +202,7 @@ namespace SettingsMigrator.Tests
             Assert.Equal(12, box.Value("new user", Profiles + @"Drafting\General", "DefaultFormatForSave"));
             Assert.Equal("plot style R16.2", box.Read("R17.2/Roaming/Plot Styles/monochrome.ctb"));
             Assert.Equal("user plotter R16.2", box.Read("R17.2/Roaming/Plotters/SampleCAD R17.2 PC3 Files/My Plotter.pc3"));
+            Assert.Equal("user.cus", box.Value("new user", Sandbox.NewKey + @"\FixedProfile\Editor Configuration", "CustomDictionary"));
         }
     }
 }

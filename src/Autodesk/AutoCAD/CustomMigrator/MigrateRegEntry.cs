@@ -26,7 +26,7 @@ namespace Autodesk.AutoCAD.CustomMigrator
 
             RegistryKey currentUserKey = Registry.CurrentUser;
             RegistryKey newSubKey;
-            newSubKey = currentUserKey.CreateSubKey(NodeName);
+            newSubKey = currentUserKey.CreateSubKey(Migrator.StripWOWFromCURegKey(NodeName));
 
             if (newSubKey != null)
             {
@@ -43,8 +43,10 @@ namespace Autodesk.AutoCAD.CustomMigrator
             RegistryKey currentUserKey = Registry.CurrentUser;
             try
             {
-                if (currentUserKey.OpenSubKey(Migrator.StripWOWFromCURegKey(NodeName)) != null)
+                RegistryKey oldKey = currentUserKey.OpenSubKey(Migrator.StripWOWFromCURegKey(NodeName));
+                if (oldKey != null)
                 {
+                    oldKey.Close();
                     currentUserKey.DeleteSubKeyTree(Migrator.StripWOWFromCURegKey(NodeName));
                 }
             }
@@ -54,8 +56,8 @@ namespace Autodesk.AutoCAD.CustomMigrator
             }
             catch (SystemException se)
             {
-                String.Format("User does not have proper permission to write to this key. But they should because it is in HKCU. Name:{0} Msg:{1}",
-                  NodeName, se.Message);
+                Migrator.logger.LogXMLElement(LogOperation.Registry, LogCategory.Error, String.Format("User does not have proper permission to write to this key. But they should because it is in HKCU. Name:{0} Msg:{1}",
+                  NodeName, se.Message));
             }
         }
 
@@ -78,10 +80,11 @@ namespace Autodesk.AutoCAD.CustomMigrator
                 return false;
 
             Boolean retVal = true;
+            RegistryKey hMigKey = null;
             try
             {
                 RegistryKey CURegKey = Registry.CurrentUser;
-                RegistryKey hMigKey = CURegKey.OpenSubKey(Migrator.StripWOWFromCURegKey(NodeName), true);
+                hMigKey = CURegKey.OpenSubKey(Migrator.StripWOWFromCURegKey(NodeName), true);
                 RegWalker.RegEntryAction action = RegWalker.RegEntryAction.Migrate;
                 String updatedVal = null;
 
@@ -251,8 +254,9 @@ namespace Autodesk.AutoCAD.CustomMigrator
                             if (regSubKeyGC != null && regSubKeyGC.GetValue("UseStartUpDialog") == null)
                             {
                                 regSubKeyGC.SetValue("UseStartUpDialog", 1);
-                                regSubKeyGC.Close();
                             }
+                            if (regSubKeyGC != null)
+                                regSubKeyGC.Close();
 
                             action = RegWalker.RegEntryAction.Ignore;
                         }
@@ -273,12 +277,17 @@ namespace Autodesk.AutoCAD.CustomMigrator
                         retVal = false;
                         break;
                 }
-                hMigKey.Close();
             }
             catch (SystemException se)
             {
-                String.Format("User does not have proper permission to write to this key. But they should because it is in HKCU. Name:{0} Msg:{1}",
-                  currentValueName, se.Message);
+                retVal = false;
+                Migrator.logger.LogXMLElement(LogOperation.Registry, LogCategory.Error, String.Format("User does not have proper permission to write to this key. But they should because it is in HKCU. Name:{0} Msg:{1}",
+                  currentValueName, se.Message));
+            }
+            finally
+            {
+                if (hMigKey != null)
+                    hMigKey.Close();
             }
             return retVal;
         }
@@ -303,9 +312,9 @@ namespace Autodesk.AutoCAD.CustomMigrator
                     String delimiter = "";
                     String errorString = "";
                     bool badPath = false;
-                    // The separator depends on the index in the split list, not on how many
-                    // entries have been appended so far.
-                    if (i > 0)
+                    // A separator goes only between entries already appended, so a dropped
+                    // entry leaves no empty place in the list.
+                    if (StringVal.Length > 0)
                     {
                         delimiter = ";";
                     }
@@ -448,6 +457,8 @@ namespace Autodesk.AutoCAD.CustomMigrator
                     }
                     catch
                     {
+                        // An entry that could not be checked is kept as it is.
+                        StringVal += delimiter + strPath;
                     }
                 }
                 return;
@@ -643,9 +654,9 @@ namespace Autodesk.AutoCAD.CustomMigrator
                         {
                             String strTargetNameFile = files[nIdx];
                             String strSrcFile = profileMigrator.SrcProdInfo.EnvVars.Encode(files[nIdx]);
-                            // The roamable Textures folder is redirected to the All Users root
-                            // before translation.
-                            if (ProfileMigrator.EqualsIgnoreCase(strSrcFile, "%RoamableRootFolder%Textures"))
+                            // A file in the roamable Textures folder is redirected to the All
+                            // Users root before translation.
+                            if (ProfileMigrator.EqualsIgnoreCase(Path.GetDirectoryName(strSrcFile), "%RoamableRootFolder%Textures"))
                             {
                                 strTargetNameFile = strSrcFile.Replace("%RoamableRootFolder%", "%AllUsersRootFolder%");
                             }
@@ -992,6 +1003,7 @@ namespace Autodesk.AutoCAD.CustomMigrator
                 return null;
 
             String[] szValueNames = regSubKey.GetValueNames();
+            regSubKey.Close();
             StringCollection szValNameCol = new StringCollection();
             szValNameCol.AddRange(szValueNames);
             return szValNameCol;
@@ -1004,7 +1016,9 @@ namespace Autodesk.AutoCAD.CustomMigrator
             // Null means either the key or the value is missing.
             if (regSubKey == null)
                 return null;
-            return regSubKey.GetValue(value);
+            Object srcValue = regSubKey.GetValue(value);
+            regSubKey.Close();
+            return srcValue;
         }
 
         internal override StringCollection GetSrcSubKeyNames()
@@ -1015,6 +1029,7 @@ namespace Autodesk.AutoCAD.CustomMigrator
             if (regSubKey == null)
                 return null;
             String[] szSubKeyNames = regSubKey.GetSubKeyNames();
+            regSubKey.Close();
             StringCollection szSubkeyNameCol = new StringCollection();
             szSubkeyNameCol.AddRange(szSubKeyNames);
             return szSubkeyNameCol;

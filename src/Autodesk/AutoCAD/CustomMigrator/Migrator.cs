@@ -128,7 +128,7 @@ namespace Autodesk.AutoCAD.CustomMigrator
                     return null;
                 }
                 /// we only populate the Array List from the listed locations
-                string[] rootRegKeys = DestRootKeyName.Split( new Char[] {'\\'}, 5);
+                string[] rootRegKeys = StripWOWFromCURegKey(DestRootKeyName).Split( new Char[] {'\\'}, 5);
                 /// Here we have all the possible locations for the installs hard coded in
                 /// Once they begin to fix this so that 32 bit locations are not hard coded this area
                 /// must be changes.
@@ -315,9 +315,11 @@ namespace Autodesk.AutoCAD.CustomMigrator
         public static string GetDefaultProfile(string RootRegKey)
         {
             RegistryKey regProfiles = Registry.CurrentUser.OpenSubKey(StripWOWFromCURegKey(RootRegKey) + "\\Profiles");
-            String sDefProfKey = regProfiles.GetValue("").ToString();
+            if (regProfiles == null)
+                return "";
+            Object oVal = regProfiles.GetValue("");
             regProfiles.Close();
-            return sDefProfKey;
+            return oVal == null ? "" : oVal.ToString();
         }
          
         /// <summary>

@@ -205,8 +205,6 @@ namespace Autodesk.AutoCAD.CustomMigrator
             rKey.Close();
 
 			XmlSerializer mgrSerializer = new XmlSerializer(typeof(Migration));
-			// The reader is never closed on any path, so the migration file stays open after this
-			// method returns.
 			StreamReader sr = new StreamReader(m_MigrationFileName);
 			Migration mgr;
 			
@@ -221,6 +219,10 @@ namespace Autodesk.AutoCAD.CustomMigrator
 				UserLogger(msgString);
                 Migrator.logger.LogXMLElement(LogOperation.Registry, LogCategory.Error, msgString);
                 return false;
+			}
+			finally
+			{
+				sr.Close();
 			}
 
 			sLine = LocalResources.GetString("LOG_HEADER0");
@@ -262,37 +264,6 @@ namespace Autodesk.AutoCAD.CustomMigrator
 				UserLogger(sLine);
                 Migrator.logger.LogXMLElement(LogOperation.Message, LogCategory.GeneralInfo, sLine);
 			}
-
-			#region Backup Migration profile
-			RegWalker rw = new RegWalker(m_srcProdInfo, m_destProdInfo);
-			string BackupedProfileName = LocalResources.GetString("UNNAMED_PROFILE");
-			string UnnamedProfileLocation = "\\Profiles\\<<" + sDestProductName + " " + BackupedProfileName + ">>";
-            // The backup runs only when the named default profile does not exist yet, so a second
-            // run leaves the first backup as it is.
-            RegistryKey UnnamedProfileKey = Registry.CurrentUser.OpenSubKey(Migrator.StripWOWFromCURegKey(DestRootKey) + UnnamedProfileLocation);
-			if (UnnamedProfileKey == null) 
-			{
-				sLine = string.Format(LocalResources.GetString("STATUS_BACKUP"), 
-											BackupedProfileName, 
-											sDestProductName,
-											BackupedProfileName);
-				UserLogger(sLine);
-                Migrator.logger.LogXMLElement(LogOperation.Registry, LogCategory.GeneralInfo, sLine);
-                if (m_destProdInfo.m_migrationType != ProductInfo.MigrationType.Machine)
-                {
-                    // Path translation is switched off for the blind copy so that the backup keeps
-                    // the raw paths. It is switched back on afterwards, but an exception inside
-                    // CreateBackup would leave it off.
-                    m_bTranslateFilePath = false;
-                    rw.CreateBackup("\\Profiles\\<<" + BackupedProfileName + ">>", UnnamedProfileLocation, new RegWalker.ValidateRegEntry(RegBlindCopy), false, this);
-                    m_bTranslateFilePath = true;
-                }
-			}
-			else 
-			{
-				UnnamedProfileKey.Close();
-			}
-			#endregion
 
 			// Only the first AppProfile in the migration file is used; an empty list throws here.
 			m_DestProfile = mgr.AppProfile[0];
@@ -416,6 +387,36 @@ namespace Autodesk.AutoCAD.CustomMigrator
 			UserLogger(sLine);
             Migrator.logger.LogXMLElement(LogOperation.Message, LogCategory.GeneralInfo, sLine);
 			m_destProdInfo.EnvVars.Add("AllUsersRootFolder", pathName, true);
+			#region Backup Migration profile
+			RegWalker rw = new RegWalker(m_srcProdInfo, m_destProdInfo);
+			string BackupedProfileName = LocalResources.GetString("UNNAMED_PROFILE");
+			string UnnamedProfileLocation = "\\Profiles\\<<" + sDestProductName + " " + BackupedProfileName + ">>";
+            // The backup runs only when the named default profile does not exist yet, so a second
+            // run leaves the first backup as it is.
+            RegistryKey UnnamedProfileKey = Registry.CurrentUser.OpenSubKey(Migrator.StripWOWFromCURegKey(DestRootKey) + UnnamedProfileLocation);
+			if (UnnamedProfileKey == null) 
+			{
+				sLine = string.Format(LocalResources.GetString("STATUS_BACKUP"), 
+											BackupedProfileName, 
+											sDestProductName,
+											BackupedProfileName);
+				UserLogger(sLine);
+                Migrator.logger.LogXMLElement(LogOperation.Registry, LogCategory.GeneralInfo, sLine);
+                if (m_destProdInfo.m_migrationType != ProductInfo.MigrationType.Machine)
+                {
+                    // Path translation is switched off for the blind copy so that the backup keeps
+                    // the raw paths. It is switched back on afterwards, but an exception inside
+                    // CreateBackup would leave it off.
+                    m_bTranslateFilePath = false;
+                    rw.CreateBackup("\\Profiles\\<<" + BackupedProfileName + ">>", UnnamedProfileLocation, new RegWalker.ValidateRegEntry(RegBlindCopy), false, this);
+                    m_bTranslateFilePath = true;
+                }
+			}
+			else 
+			{
+				UnnamedProfileKey.Close();
+			}
+			#endregion
 			//Whole Profiles
 			rw.Walk("\\Profiles", new RegWalker.ValidateRegEntry(RegValidator), false, this); 
 			rw.Walk("\\FixedProfile\\Editor Configuration", new RegWalker.ValidateRegEntry(RegValidator), true, this);
@@ -526,9 +527,9 @@ namespace Autodesk.AutoCAD.CustomMigrator
                 string sDestProductName = rootKey.GetValue("ProductName").ToString();
 				rootKey.Close();
 				string unnamedProfileKeyName = DestRootKey + @"\Profiles\<<" + sDestProductName + " " + UnnamedProfileName + ">>";
-				// Takes the text after the last backslash. A remaining backslash in it marks a
-				// subkey followed by a value name.
-				string valueKeyName = Key.NodeName.Substring(Key.NodeName.LastIndexOf("\\")+1);
+				// Takes the subkey after the last backslash followed by the value name, e.g.
+				// General\ACAD.
+				string valueKeyName = Key.NodeName.Substring(Key.NodeName.LastIndexOf("\\")+1) + @"\" + Key.currentValueName;
 
 				// Check for variable in subkey
 				int firstSpacePos = valueKeyName.IndexOf(@"\");
@@ -541,7 +542,7 @@ namespace Autodesk.AutoCAD.CustomMigrator
                 RegistryKey defValue = Registry.CurrentUser.OpenSubKey(Migrator.StripWOWFromCURegKey(unnamedProfileKeyName));
 				if (defValue != null)
 				{
-					registryValue = defValue.GetValue(valueKeyName); 
+					registryValue = defValue.GetValue(valueKeyName);
 					defValue.Close();
 				}
 			}

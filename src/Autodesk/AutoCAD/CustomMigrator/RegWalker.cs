@@ -39,8 +39,8 @@ namespace Autodesk.AutoCAD.CustomMigrator
         /// <summary>
         /// Copies the tree under node from the source product to the destination product. A Machine
         /// migration type makes the source come from the saved data file through
-        /// GetRegEntryFromFile; any other type makes it come from the live registry. Always returns
-        /// true.
+        /// GetRegEntryFromFile; any other type makes it come from the live registry. A node that the
+        /// source does not hold is skipped and the destination left as it is. Always returns true.
         /// </summary>
         public bool Walk(string node, ValidateRegEntry regEntryValidator, bool bDeleteDestNode,
             ProfileMigrator Caller)
@@ -55,6 +55,11 @@ namespace Autodesk.AutoCAD.CustomMigrator
             else
             {
                 srcRE = new MigrateRegEntry(_srcProd.m_regRootKey + node, _srcProd);
+            }
+            // A root node that the source does not hold is skipped.
+            if (srcRE == null || !srcRE.ValidateSource())
+            {
+                return true;
             }
 
             RegEntry destRE; // regEntry for destination machine
@@ -103,15 +108,19 @@ namespace Autodesk.AutoCAD.CustomMigrator
             RegistryKey HKCU = Registry.CurrentUser;
             // Existence is checked under HKCU on the root after Migrator.StripWOWFromCURegKey,
             // while the copy itself below uses the unstripped m_regRootKey.
-            if (HKCU.OpenSubKey(Migrator.StripWOWFromCURegKey(_destProd.m_regRootKey) + backupNode) != null)
+            RegistryKey existingKey = HKCU.OpenSubKey(Migrator.StripWOWFromCURegKey(_destProd.m_regRootKey) + backupNode);
+            if (existingKey != null)
             {
+                existingKey.Close();
                 return false;
             }
             //see if there is a current main node to backup
-            if (HKCU.OpenSubKey(Migrator.StripWOWFromCURegKey(_destProd.m_regRootKey) + node) == null)
+            existingKey = HKCU.OpenSubKey(Migrator.StripWOWFromCURegKey(_destProd.m_regRootKey) + node);
+            if (existingKey == null)
             {
                 return false;
             }
+            existingKey.Close();
 
             //load both nodes
             MigrateRegEntry srcRE = new MigrateRegEntry(_destProd.m_regRootKey + node, _destProd);
