@@ -74,10 +74,10 @@ namespace CustomMigrator
 				// Key portion
 				string sKey = sVal.Substring(i+1, j-i-1);
 				string value = Dict[sKey];
-				if (value == null)//substitute only if the dict has the var else start searching again from 
+				if (value == null || value.IndexOf("%" + sKey + "%", StringComparison.OrdinalIgnoreCase) >= 0)//substitute only if the dict has the var else start searching again from 
 				{
-					// Unknown names are left as they are and the search moves on one character, so
-					// "%A%B%" can still match "B".
+					// Unknown names, and names whose value holds the name itself, are left as they
+					// are and the search moves on one character, so "%A%B%" can still match "B".
 					i = sVal.IndexOf("%", i + 1); // find next occurance
 				}
 				else
@@ -123,14 +123,17 @@ namespace CustomMigrator
 
 			for (i = 0;i < m_Vals.Length; i++)
 			{
-				// Iterate until no key subtitution
+				// Iterate until no key subtitution; an empty value matches nowhere
 				int iCurrPos;
-				// Matching ignores case under the current UI culture.
-				while ((iCurrPos = cmp.IndexOf(sValue, m_Vals[i], 0, CompareOptions.IgnoreCase)) >= 0)
+				int iStart = 0;
+				// Matching ignores case under the current UI culture, and goes on after the name
+				// just put in, so the name itself is not searched again.
+				while (m_Vals[i].Length > 0 && (iCurrPos = cmp.IndexOf(sValue, m_Vals[i], iStart, CompareOptions.IgnoreCase)) >= 0)
 				{
 					// Find key substrings in input string
 					sValue = sValue.Substring(0, iCurrPos) + "%" + m_RevVals[m_Vals[i]] + 
 						"%" + sValue.Substring(iCurrPos + m_Vals[i].Length);
+					iStart = iCurrPos + m_RevVals[m_Vals[i]].Length + 2;
 				}
 			}
 

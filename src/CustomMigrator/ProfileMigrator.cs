@@ -108,6 +108,10 @@ namespace CustomMigrator
 				UserLogger(string.Format(m_LocalResources.GetString("ERROR_XML_SYNTAX_ERROR"), m_MigrationFileName, x.Message), Caller);
 				return false;
 			}
+			finally
+			{
+				sr.Close();
+			}
 
 			// Write log header
 			
@@ -349,10 +353,7 @@ namespace CustomMigrator
 				{
 					return m_DestEnvVars.Expand(@"%InstallDir%support\color");
 				}
-				// This check spells the key as ToolPallettePath, unlike ToolPalettePath in
-				// IsMultiPath and RegValidator, so the two only match when the entry key uses this
-				// exact spelling.
-				if (EndsWithIgnoreCase(Key, @"General\ToolPallettePath"))
+				if (EndsWithIgnoreCase(Key, @"General\ToolPalettePath"))
 				{
 					return @"%RoamableRootFolder%Support\ToolPalette";
 				}
@@ -408,9 +409,9 @@ namespace CustomMigrator
 				else
 				{
 					// Otherwise the default comes first and the kept paths are appended, with a
-					// single ';' between them only when something was kept; for example default
+					// single ';' between them only when both are there; for example default
 					// "D:\x" and kept "C:\a;" give "D:\x;C:\a".
-					if (!sDefault.EndsWith(";")  && retVal.Length > 0)
+					if (sDefault.Length > 0 && !sDefault.EndsWith(";")  && retVal.Length > 0)
 						sDefault += ";";
 					retVal = retVal.TrimEnd(';');
 					return sDefault + retVal;
@@ -846,13 +847,12 @@ namespace CustomMigrator
 										if (t != null)
 										{		
 											// UseStartUpDialog is set to 1 only when the
-											// destination has no such value yet, and the key is
-											// closed only on that path.
+											// destination has no such value yet.
 											if (t.GetValue("UseStartUpDialog") == null)
 											{
 												t.SetValue("UseStartUpDialog", 1);
-												t.Close();
 											}
+											t.Close();
 										}
 										nAction = RegWalker.RegEntryAction.Ignore;
 									}

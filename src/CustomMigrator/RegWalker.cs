@@ -65,12 +65,18 @@ namespace CustomMigrator
             // Clearing happens before creation so no stale values from an earlier run survive.
             if (bDeleteDestNode)
             {
-                if (oBaseKey.OpenSubKey(sDestNode) != null)
+                RegistryKey oOldNode = oBaseKey.OpenSubKey(sDestNode);
+                if (oOldNode != null)
+                {
+                    oOldNode.Close();
                     oBaseKey.DeleteSubKeyTree(sDestNode);
+                }
             }
 
             RegistryKey oDestNode = oBaseKey.CreateSubKey(sDestNode);
             MigrateNode(m_oSourceNode, sSrcRelease, oDestNode, oRegEntryValidator, Caller, true, bDeletSubKeyFirst);
+            oDestNode.Close();
+            m_oSourceNode.Close();
 
             return true;
         }
@@ -91,12 +97,11 @@ namespace CustomMigrator
                 sValueName = oSrcNode.Name + "\\" + valueName;
                 sValueName = sValueName.Remove(0, m_nSourceNameLen + 1);
                 oRegEntry = new RegEntry(sSrcRelease, sValueName, oSrcNode.GetValue( valueName ));
-                // Below a key returned as Copy, values are never written, only the key structure
-                // is recreated.
+                // Below a key returned as Copy, every value is copied without asking the validator.
                 if (bMigrate)
                     eRegEntryAction = oRegEntryValidator(oRegEntry, m_SrcRootNode, m_DestRootNode, Caller);
                 else
-                    eRegEntryAction = RegEntryAction.Ignore;
+                    eRegEntryAction = RegEntryAction.Copy;
 
                 if (eRegEntryAction == RegEntryAction.Ignore)
                     continue;
@@ -140,14 +145,21 @@ namespace CustomMigrator
                 // source alone.
                 if (bDeleteSubKeyFirst)
                 {
-                    if (oDestParentNode.OpenSubKey( valueNames[i] ) != null)
+                    RegistryKey oOldNode = oDestParentNode.OpenSubKey( valueNames[i] );
+                    if (oOldNode != null)
+                    {
+                        oOldNode.Close();
                         oDestParentNode.DeleteSubKeyTree(valueNames[i]);
+                    }
                 }
                 oDestNode = oDestParentNode.CreateSubKey( valueNames[i] );
 
-                // A Copy or Ignore-free Copy decision passes false down, so everything below a
-                // copied key is ignored and the validator is not asked again.
-                MigrateNode(oSrcNode.OpenSubKey(valueNames[i]), sSrcRelease, oDestNode, oRegEntryValidator, Caller, eRegEntryAction == RegEntryAction.Migrate , bDeleteSubKeyFirst );
+                // A Copy decision passes false down, so everything below a copied key is copied
+                // and the validator is not asked again.
+                RegistryKey oSrcSubNode = oSrcNode.OpenSubKey(valueNames[i]);
+                MigrateNode(oSrcSubNode, sSrcRelease, oDestNode, oRegEntryValidator, Caller, bMigrate && eRegEntryAction == RegEntryAction.Migrate , bDeleteSubKeyFirst );
+                oSrcSubNode.Close();
+                oDestNode.Close();
             }
         }
         #endregion
