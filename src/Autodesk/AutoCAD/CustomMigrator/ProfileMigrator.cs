@@ -387,7 +387,10 @@ namespace Autodesk.AutoCAD.CustomMigrator
 			UserLogger(sLine);
             Migrator.logger.LogXMLElement(LogOperation.Message, LogCategory.GeneralInfo, sLine);
 			m_destProdInfo.EnvVars.Add("AllUsersRootFolder", pathName, true);
+
 			#region Backup Migration profile
+			// The backup runs once the destination's variables are set, since the copy merges
+			// the search paths with the default folders that they expand.
 			RegWalker rw = new RegWalker(m_srcProdInfo, m_destProdInfo);
 			string BackupedProfileName = LocalResources.GetString("UNNAMED_PROFILE");
 			string UnnamedProfileLocation = "\\Profiles\\<<" + sDestProductName + " " + BackupedProfileName + ">>";
